@@ -807,6 +807,39 @@ namespace TeklaIO
 		}
 		
 		/// <summary>
+		/// Enables the installed versions and, when choosing automatically, checks the newest of them.
+		/// </summary>
+		private void Choose() {
+			this.SearchInstalledVersions();
+			if (this.cb_AutomaticChoose.Checked) {
+				System.Windows.Forms.RadioButton[] newestFirst = { this.rb_TeklaIO20181, this.rb_TeklaIO2018, this.rb_TeklaIO20171, this.rb_TeklaIO2017, this.rb_TeklaIO20161, this.rb_TeklaIO2016, this.rb_TeklaIO211, this.rb_TeklaIO210, this.rb_TeklaIO201, this.rb_TeklaIO200, this.rb_TeklaIO191, this.rb_TeklaIO190, this.rb_TeklaIO181, this.rb_TeklaIO180 };
+				foreach (System.Windows.Forms.RadioButton button in newestFirst) {
+					if (button.Enabled) {
+						button.Checked = true;
+						break;
+					}
+				}
+			}
+		}
+		
+		/// <summary>
+		/// Applies the texts of the current UI culture from the assembly's resources to the form and
+		/// to each of its controls; where no translation is shipped the texts stay as they are.
+		/// </summary>
+		private void uiTranslation() {
+			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SettingsDialog));
+			resources.ApplyResources(this, "$this");
+			this.ApplyResources(resources, base.Controls);
+		}
+		
+		private void ApplyResources(System.ComponentModel.ComponentResourceManager resources, Control.ControlCollection controls) {
+			foreach (Control control in controls) {
+				resources.ApplyResources(control, control.Name);
+				this.ApplyResources(resources, control.Controls);
+			}
+		}
+		
+		/// <summary>
 		/// The Exporting tab is disabled on every load, regardless of settings.
 		/// </summary>
 		private void SettingsDialog_Load(object sender, System.EventArgs e) {
