@@ -10,10 +10,16 @@ using Microsoft.Win32;
 
 static class Module1
 {
+    // The update server's address; the environment variable UPDATE_SERVER points a run at another one.
+    static string UpdateServer
+    {
+        get { return Environment.GetEnvironmentVariable("UPDATE_SERVER") ?? "ftp://update-server.example:21/"; }
+    }
+
     internal static string GetLatestVersion(string BeforeVersion, string AfterVersion, [MarshalAs(UnmanagedType.U1)] bool Silent)
     {
         string ReturnValue = "";
-        FtpWebRequest Request = (FtpWebRequest)WebRequest.Create("ftp://update-server.example:21/");
+        FtpWebRequest Request = (FtpWebRequest)WebRequest.Create(UpdateServer);
         Request.Method = "LIST";
         Request.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
         Request.KeepAlive = true;
@@ -66,7 +72,7 @@ static class Module1
     internal static long GetRemoteFileSize(string FileName)
     {
         long ReturnValue = -1;
-        FtpWebRequest Request = (FtpWebRequest)WebRequest.Create("ftp://update-server.example:21/" + FileName);
+        FtpWebRequest Request = (FtpWebRequest)WebRequest.Create(UpdateServer + FileName);
         Request.Method = "SIZE";
         Request.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
         Request.KeepAlive = true;
