@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -112,6 +113,30 @@ namespace TeklaIO.Tests
                     Assert.Equal(-1, wait(slow, 200));
                     Assert.True(slow.WaitForExit(5000));
                 }
+            }
+        }
+
+        [Fact]
+        public void AVersionLibraryIsLoadedUntilUnloaded()
+        {
+            string library = Path.Combine(Application.StartupPath, "TeklaIO2018i.dll");
+            using (Process gcc = Process.Start("gcc", "-shared -o \"" + library + "\" -x c /dev/null"))
+            {
+                gcc.WaitForExit();
+            }
+            try
+            {
+                Assert.Equal(1, TeklaIO.Module1.LoadVersionLibrary("2018i"));
+                Assert.Equal(1, TeklaIO.Module1.GetLibraryStatus());
+                Assert.Contains(library, File.ReadAllText("/proc/self/maps"));
+                TeklaIO.Module1.UnloadLibrary();
+                Assert.Equal(0, TeklaIO.Module1.GetLibraryStatus());
+                Assert.DoesNotContain(library, File.ReadAllText("/proc/self/maps"));
+                Assert.Equal(0, TeklaIO.Module1.LoadVersionLibrary("2099"));
+            }
+            finally
+            {
+                File.Delete(library);
             }
         }
 

@@ -11,6 +11,16 @@ namespace TeklaIO {
         [DllImport("kernel32.dll", SetLastError = true)]
         internal static extern int FreeLibrary(IntPtr hModule);
 
+        [DllImport("kernel32.dll", SetLastError = true)]
+        internal static extern IntPtr LoadLibrary(string lpFileName);
+
+        // Loads TeklaIO<version>.dll beside the program for a version as GetChoosenVersion gives it ("2018i", "211").
+        internal static int LoadVersionLibrary(string version) {
+            pz = LoadLibrary(Application.StartupPath + "\\TeklaIO" + version + ".dll");
+            pt = (pz != IntPtr.Zero) ? 1 : 0;
+            return pt;
+        }
+
         internal static int GetLibraryStatus() {
             return pt;
         }
