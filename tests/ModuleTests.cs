@@ -11,7 +11,7 @@ namespace TeklaIO.Tests
 {
     public class ModuleTests
     {
-        const string Uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
+        const string Uninstall = InstalledUpdater.Uninstall;
 
         [Fact]
         public void PackedVersionsUnpackToTheirParts()
