@@ -45,8 +45,10 @@ namespace TeklaIO.Tests
         }
 
         [Fact]
-        public void CompareVersionsOrdersByMajorMinorAndRevision()
+        public void CompareVersionsOrdersByEachPartAsANumber()
         {
+            Assert.Equal(1, global::Module1.CompareVersions("1.2.0.10", "1.2.0.9"));
+            Assert.Equal(-1, global::Module1.CompareVersions("1.2.0.3", "1.2.1.0"));
             Assert.Equal(0, global::Module1.CompareVersions("1.2.0.3", "1.2.0.3"));
             Assert.Equal(1, global::Module1.CompareVersions("2.0.0.0", "1.9.0.9"));
             Assert.Equal(1, global::Module1.CompareVersions("1.3.0.0", "1.2.0.9"));

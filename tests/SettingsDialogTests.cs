@@ -10,8 +10,8 @@ namespace TeklaIO.Tests
 {
     public class SettingsDialogTests
     {
-        // The settings that OK writes back; DisplayTextOutput is only shown.
-        static readonly string[] Written = { "UseActualsAsStartNumber", "TryToSetMainParts", "IncludeProfile", "IncludePlate", "IncludeSolid", "IncludeBolt", "IncludeWeld", "IncludeGrid", "IncludeRebar", "CleanGridsFirst", "AutomaticChoose" };
+        // The settings that OK writes back.
+        static readonly string[] Written = { "DisplayTextOutput", "UseActualsAsStartNumber", "TryToSetMainParts", "IncludeProfile", "IncludePlate", "IncludeSolid", "IncludeBolt", "IncludeWeld", "IncludeGrid", "IncludeRebar", "CleanGridsFirst", "AutomaticChoose" };
 
         static string Box(string setting)
         {
@@ -41,7 +41,7 @@ namespace TeklaIO.Tests
 
         static CSettings Stored()
         {
-            CSettings settings = new CSettings { DisplayTextOutput = true };
+            CSettings settings = new CSettings();
             for (int i = 0; i < Written.Length; i++)
             {
                 typeof(CSettings).GetField(Written[i]).SetValue(settings, i % 2 == 0);
@@ -50,13 +50,11 @@ namespace TeklaIO.Tests
         }
 
         [Fact]
-        public void OkShowsAndWritesBackEverySettingButDisplayTextOutput()
+        public void OkShowsAndWritesBackEverySetting()
         {
             CSettings settings = Stored();
             DialogResult result = Show(settings, dialog =>
             {
-                Assert.True(Find<CheckBox>(dialog, "cb_DisplayTextOutput").Checked);
-                Find<CheckBox>(dialog, "cb_DisplayTextOutput").Checked = false;
                 foreach (string name in Written)
                 {
                     CheckBox box = Find<CheckBox>(dialog, Box(name));
@@ -68,7 +66,6 @@ namespace TeklaIO.Tests
             });
             Assert.Equal(DialogResult.OK, result);
             CSettings stored = Stored();
-            Assert.True(settings.DisplayTextOutput);
             Assert.All(Written, name => Assert.NotEqual(Get(stored, name), Get(settings, name)));
             Assert.Equal("2017i", settings.ChoosenVersion);
         }

@@ -13,6 +13,7 @@ namespace TeklaIO.Tests
     public sealed class InstalledUpdater : IDisposable
     {
         public const string Uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
+        public const string Updater = Uninstall + "OnlineUpdater";
         public readonly string Location = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + "/";
 
         public InstalledUpdater()
@@ -22,7 +23,7 @@ namespace TeklaIO.Tests
             {
                 mcs.WaitForExit();
             }
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Uninstall))
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Updater))
             {
                 key.SetValue("InstallLocation", Location);
             }
@@ -34,10 +35,7 @@ namespace TeklaIO.Tests
 
         public void Dispose()
         {
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Uninstall))
-            {
-                key.DeleteValue("InstallLocation", false);
-            }
+            Registry.LocalMachine.DeleteSubKeyTree(Updater, false);
             Registry.LocalMachine.DeleteSubKeyTree(Uninstall + "TeklaIO", false);
             Directory.Delete(Location, true);
         }
@@ -94,7 +92,7 @@ namespace TeklaIO.Tests
             {
                 foreach (var check in Checks)
                 {
-                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(InstalledUpdater.Uninstall))
+                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(InstalledUpdater.Updater))
                     {
                         key.DeleteValue("InstallLocation");
                         Assert.Equal(new[] { "Warning: Online Update tool is not installed!" }, MessageBoxes.Closing(() => check.Item1(null, "TeklaIO")));
@@ -105,7 +103,7 @@ namespace TeklaIO.Tests
             }
             finally
             {
-                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(InstalledUpdater.Uninstall))
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(InstalledUpdater.Updater))
                 {
                     key.SetValue("InstallLocation", updater.Location);
                 }

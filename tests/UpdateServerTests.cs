@@ -9,7 +9,7 @@ using Xunit;
 
 namespace TeklaIO.Tests
 {
-    // Starts stubs/update_server.py on a free port of this machine for the tests of a class, and stops it after.
+    // Starts stubs/update_server.py on a free port of this machine, with the account tester/secret, for the tests of a class, and stops it after.
     public sealed class UpdateServer : IDisposable
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -21,7 +21,7 @@ namespace TeklaIO.Tests
             Directory.CreateDirectory(Folder);
             int port = FreePort();
             Address = "ftp://127.0.0.1:" + port + "/";
-            server = Process.Start(new ProcessStartInfo("/usr/bin/python3", "\"" + Stub("update_server.py") + "\" " + port + " \"" + Folder + "\" \"<FTP_USER>\" \"<FTP_PASSWORD>\"") { UseShellExecute = false });
+            server = Process.Start(new ProcessStartInfo("/usr/bin/python3", "\"" + Stub("update_server.py") + "\" " + port + " \"" + Folder + "\" tester secret") { UseShellExecute = false });
             for (int tries = 0; ; tries++)
             {
                 try
@@ -71,6 +71,8 @@ namespace TeklaIO.Tests
         static void With(string address, Action action)
         {
             Environment.SetEnvironmentVariable("UPDATE_SERVER", address);
+            Environment.SetEnvironmentVariable("UPDATE_USER", "tester");
+            Environment.SetEnvironmentVariable("UPDATE_PASSWORD", "secret");
             try
             {
                 action();
@@ -78,13 +80,15 @@ namespace TeklaIO.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("UPDATE_SERVER", null);
+                Environment.SetEnvironmentVariable("UPDATE_USER", null);
+                Environment.SetEnvironmentVariable("UPDATE_PASSWORD", null);
             }
         }
 
         [Fact]
         public void LatestVersionIsTheNewestMatchingFile()
         {
-            string[] files = { "TeklaIO_1.0.0.9.exe", "TeklaIO_1.2.0.0.exe", "Other_3.0.0.0.zip" };
+            string[] files = { "TeklaIO_1.2.0.9.exe", "TeklaIO_1.2.0.10.exe", "Other_3.0.0.0.zip" };
             With(server.Address, () =>
             {
                 Assert.Equal("", global::Module1.GetLatestVersion("TeklaIO_", ".exe", true));
@@ -94,7 +98,7 @@ namespace TeklaIO.Tests
                 }
                 try
                 {
-                    Assert.Equal("1.2.0.0", global::Module1.GetLatestVersion("TeklaIO_", ".exe", true));
+                    Assert.Equal("1.2.0.10", global::Module1.GetLatestVersion("TeklaIO_", ".exe", true));
                 }
                 finally
                 {
@@ -124,8 +128,9 @@ namespace TeklaIO.Tests
             {
                 With(server.Address, () =>
                 {
-                    Assert.Equal(12, global::Module1.GetRemoteFileSize("TeklaIO_1.2.0.0.exe"));
                     long size = 0;
+                    Assert.Empty(MessageBoxes.Closing(() => size = global::Module1.GetRemoteFileSize("TeklaIO_1.2.0.0.exe")));
+                    Assert.Equal(12, size);
                     Assert.StartsWith("Error: ", Assert.Single(MessageBoxes.Closing(() => size = global::Module1.GetRemoteFileSize("Missing.exe"))));
                     Assert.Equal(-1, size);
                 });

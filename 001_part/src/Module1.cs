@@ -16,12 +16,21 @@ static class Module1
         get { return Environment.GetEnvironmentVariable("UPDATE_SERVER") ?? "ftp://update-server.example:21/"; }
     }
 
+    // The update server's account, from UPDATE_USER and UPDATE_PASSWORD; the account written here when they are not set.
+    static NetworkCredential UpdateCredentials
+    {
+        get { return new NetworkCredential(Environment.GetEnvironmentVariable("UPDATE_USER") ?? "<FTP_USER>", Environment.GetEnvironmentVariable("UPDATE_PASSWORD") ?? "<FTP_PASSWORD>"); }
+    }
+
+    // The online updater's own entry under the Uninstall key, which holds its InstallLocation.
+    const string UpdaterAppID = "OnlineUpdater";
+
     internal static string GetLatestVersion(string BeforeVersion, string AfterVersion, [MarshalAs(UnmanagedType.U1)] bool Silent)
     {
         string ReturnValue = "";
         FtpWebRequest Request = (FtpWebRequest)WebRequest.Create(UpdateServer);
         Request.Method = "LIST";
-        Request.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
+        Request.Credentials = UpdateCredentials;
         Request.KeepAlive = true;
         FtpWebResponse Response = null;
         try
@@ -47,7 +56,7 @@ static class Module1
                     }
                 }
             }
-            Files.Sort();
+            Files.Sort(CompareVersions);
             Reader.Close();
             if (Files.Count > 0)
             {
@@ -74,7 +83,7 @@ static class Module1
         long ReturnValue = -1;
         FtpWebRequest Request = (FtpWebRequest)WebRequest.Create(UpdateServer + FileName);
         Request.Method = "SIZE";
-        Request.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
+        Request.Credentials = UpdateCredentials;
         Request.KeepAlive = true;
         FtpWebResponse Response = null;
         try
@@ -175,6 +184,7 @@ static class Module1
         }
 
         object myObject = regKey.GetValue("InstallLocation");
+        regKey.Close();
         if (myObject == null)
         {
             return "";
@@ -203,6 +213,7 @@ static class Module1
         }
 
         object myObject = regKey.GetValue("DisplayVersion");
+        regKey.Close();
         if (myObject == null)
         {
             return "";
@@ -253,7 +264,7 @@ static class Module1
     {
         if (!IsProcessRunning("OnlineUpdater"))
         {
-            string FullPath = GetInstallLocation("");
+            string FullPath = GetInstallLocation(UpdaterAppID);
             if (File.Exists(FullPath + "OnlineUpdater.exe"))
             {
                 Process.Start(FullPath + "OnlineUpdater.exe");
@@ -272,7 +283,7 @@ static class Module1
 
     internal static void CheckForUpdate(NotifyIcon notifyIcon1, string AppName)
     {
-        string FullPath = GetInstallLocation("");
+        string FullPath = GetInstallLocation(UpdaterAppID);
         if (!(FullPath == "") && !string.IsNullOrEmpty(FullPath))
         {
             string commandLine = FullPath + "OnlineUpdater.exe";
@@ -343,9 +354,10 @@ static class Module1
         string[] vKomponenten = Version1.Split('.');
         string[] vKomponenten2 = Version2.Split('.');
 
-        int int1 = string.Compare(vKomponenten[0], vKomponenten2[0]);
-        int int2 = string.Compare(vKomponenten[1], vKomponenten2[1]);
-        int int4 = string.Compare(vKomponenten[3], vKomponenten2[3]);
+        int int1 = Convert.ToInt32(vKomponenten[0]).CompareTo(Convert.ToInt32(vKomponenten2[0]));
+        int int2 = Convert.ToInt32(vKomponenten[1]).CompareTo(Convert.ToInt32(vKomponenten2[1]));
+        int int3 = Convert.ToInt32(vKomponenten[2]).CompareTo(Convert.ToInt32(vKomponenten2[2]));
+        int int4 = Convert.ToInt32(vKomponenten[3]).CompareTo(Convert.ToInt32(vKomponenten2[3]));
 
         if (int1 > 0)
         {
@@ -359,13 +371,20 @@ static class Module1
             }
             if (int2 == 0)
             {
-                if (int4 > 0)
+                if (int3 > 0)
                 {
                     return 1;
                 }
-                if (int4 == 0)
+                if (int3 == 0)
                 {
-                    return 0;
+                    if (int4 > 0)
+                    {
+                        return 1;
+                    }
+                    if (int4 == 0)
+                    {
+                        return 0;
+                    }
                 }
             }
         }

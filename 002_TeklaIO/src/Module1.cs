@@ -8,6 +8,9 @@ using Microsoft.Win32;
 namespace TeklaIO {
     internal partial class Module1 {
 
+        // The online updater's own entry under the Uninstall key, which holds its InstallLocation.
+        const string UpdaterAppID = "OnlineUpdater";
+
         [DllImport("kernel32.dll", SetLastError = true)]
         internal static extern int FreeLibrary(IntPtr hModule);
 
@@ -85,6 +88,7 @@ namespace TeklaIO {
                 }
             }
             object value = key.GetValue("InstallLocation");
+            key.Close();
             if (value == null) {
                 return "";
             }
@@ -107,6 +111,7 @@ namespace TeklaIO {
                 }
             }
             object value = key.GetValue("DisplayVersion");
+            key.Close();
             if (value == null) {
                 return "";
             }
@@ -142,7 +147,7 @@ namespace TeklaIO {
 
         internal static void LaunchUpdater(object sender, EventArgs e) {
             if (!IsProcessRunning("OnlineUpdater")) {
-                string installDir = GetInstallLocation("");
+                string installDir = GetInstallLocation(UpdaterAppID);
                 if (File.Exists(installDir + "OnlineUpdater.exe")) {
                     Process.Start(installDir + "OnlineUpdater.exe");
                 }
@@ -157,7 +162,7 @@ namespace TeklaIO {
         }
 
         internal static void CheckForUpdate(NotifyIcon notifyIcon1, string AppName) {
-            string installDir = GetInstallLocation("");
+            string installDir = GetInstallLocation(UpdaterAppID);
             if (installDir == "" || string.IsNullOrEmpty(installDir)) {
                 MessageBox.Show("Online Update tool is not installed!", "Warning", MessageBoxButtons.OK);
                 return;

@@ -644,11 +644,11 @@ namespace TeklaIO
         }
 		
 		/// <summary>
-		/// Copies every control back into settings; DisplayTextOutput is loaded in the Shown
-		/// handler but not written back here.
+		/// Copies every control back into settings.
 		/// </summary>
 		private void b_OK_Click(object sender, System.EventArgs e) {
 			if (this.settings != null) {
+				this.settings.DisplayTextOutput = this.cb_DisplayTextOutput.Checked;
 				this.settings.AutomaticChoose = this.cb_AutomaticChoose.Checked;
 				this.settings.UseActualsAsStartNumber = this.cb_UseActualsAsStartNumber.Checked;
 				this.settings.TryToSetMainParts = this.cb_TryToSetMainPart.Checked;
@@ -727,10 +727,10 @@ namespace TeklaIO
                                         {
                                             foundControls[0].Enabled = true;
                                         }
-                                        registryKey2.Close();
                                     }
                                 }
                             }
+                            registryKey2.Close();
                         }
                         num++;
                         if (num >= subKeyNames.Length)
