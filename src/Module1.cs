@@ -1,5 +1,3 @@
-using System.Runtime.InteropServices;
-
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,7 +23,7 @@ static class Module1
     // The online updater's own entry under the Uninstall key, which holds its InstallLocation.
     const string UpdaterAppID = "OnlineUpdater";
 
-    internal static string GetLatestVersion(string BeforeVersion, string AfterVersion, [MarshalAs(UnmanagedType.U1)] bool Silent)
+    internal static string GetLatestVersion(string BeforeVersion, string AfterVersion, bool Silent)
     {
         string ReturnValue = "";
         FtpWebRequest Request = (FtpWebRequest)WebRequest.Create(UpdateServer);
@@ -227,7 +225,6 @@ static class Module1
         return uninstString;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsProcessRunning(string AppName)
     {
         Process[] Pros = Process.GetProcesses();
@@ -284,7 +281,7 @@ static class Module1
     internal static void CheckForUpdate(NotifyIcon notifyIcon1, string AppName)
     {
         string FullPath = GetInstallLocation(UpdaterAppID);
-        if (!(FullPath == "") && !string.IsNullOrEmpty(FullPath))
+        if (!string.IsNullOrEmpty(FullPath))
         {
             string commandLine = FullPath + "OnlineUpdater.exe";
             if (!File.Exists(commandLine))
@@ -301,16 +298,7 @@ static class Module1
                     {
                         int[] array = new int[4];
                         UnpackVersion(exitCode, ref array[0], ref array[1], ref array[2], ref array[3]);
-                        string str = string.Concat(new string[]
-                        {
-                            array[0].ToString(),
-                            ".",
-                            array[1].ToString(),
-                            ".",
-                            array[2].ToString(),
-                            ".",
-                            array[3].ToString()
-                        });
+                        string str = string.Join(".", array);
                         if (notifyIcon1 != null)
                         {
                             notifyIcon1.Visible = true;

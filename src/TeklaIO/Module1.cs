@@ -163,7 +163,7 @@ namespace TeklaIO {
 
         internal static void CheckForUpdate(NotifyIcon notifyIcon1, string AppName) {
             string installDir = GetInstallLocation(UpdaterAppID);
-            if (installDir == "" || string.IsNullOrEmpty(installDir)) {
+            if (string.IsNullOrEmpty(installDir)) {
                 MessageBox.Show("Online Update tool is not installed!", "Warning", MessageBoxButtons.OK);
                 return;
             }
@@ -187,8 +187,8 @@ namespace TeklaIO {
                 string version = major.ToString() + "." + minor.ToString() + "." + build.ToString() + "." + revision.ToString();
                 if (notifyIcon1 != null) {
                     notifyIcon1.Visible = true;
-                    notifyIcon1.Text = "Online Updater for " + "TeklaIO";
-                    notifyIcon1.ShowBalloonTip(20000, "New update available!", "\nClick to install:\n" + "TeklaIO" + " v" + version, ToolTipIcon.Info);
+                    notifyIcon1.Text = "Online Updater for TeklaIO";
+                    notifyIcon1.ShowBalloonTip(20000, "New update available!", "\nClick to install:\nTeklaIO v" + version, ToolTipIcon.Info);
                 }
             } else if (exitCode == 0) {
                 MessageBox.Show("There is no new update!", "Info", MessageBoxButtons.OK);

@@ -74,9 +74,8 @@ namespace TeklaIO
 		
 
 		private void DisposeComponents() {
-			System.ComponentModel.Container container = this.components;
-			if (container != null) {
-				container.Dispose();
+			if (this.components != null) {
+				this.components.Dispose();
 			}
 		}
 		private void InitializeComponent()
@@ -852,8 +851,7 @@ namespace TeklaIO
 		/// With disposing true, the component container is disposed first and the base form is
 		/// disposed even if that throws.
 		/// </summary>
-		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+		protected override void Dispose(bool disposing) {
 			if (disposing) {
 				try {
 					this.DisposeComponents();
