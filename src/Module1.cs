@@ -102,39 +102,39 @@ static class Module1
         return -1;
     }
 
-    internal static int PackVersion(int int1, int int2, int int3, int int4)
+    internal static int PackVersion(int major, int minor, int build, int revision)
     {
-        return ((((int1 << 2 | int2) << 14 | int3) << 13) | int4);
+        return ((((major << 2 | minor) << 14 | build) << 13) | revision);
     }
 
-    internal static void UnpackVersion(int res, ref int int1, ref int int2, ref int int3, ref int int4)
+    internal static void UnpackVersion(int packed, ref int major, ref int minor, ref int build, ref int revision)
     {
-        int1 = res >> 29;
-        res = res & 536870911;
-        int2 = res >> 27;
-        res = res & 134217727;
-        int3 = res >> 13;
-        int4 = res & 8191;
+        major = packed >> 29;
+        packed = packed & 536870911;
+        minor = packed >> 27;
+        packed = packed & 134217727;
+        build = packed >> 13;
+        revision = packed & 8191;
     }
 
-    internal static int CheckVersion(int int1, int int2, int int3, int int4)
+    internal static int CheckVersion(int major, int minor, int build, int revision)
     {
-        if (int1 >= 8)
+        if (major >= 8)
         {
             return -1;
         }
 
-        if (int2 >= 4)
+        if (minor >= 4)
         {
             return -2;
         }
 
-        if (int3 >= 16384)
+        if (build >= 16384)
         {
             return -3;
         }
 
-        return (int4 >= 8192) ? -4 : 0;
+        return (revision >= 8192) ? -4 : 0;
     }
 
     internal static int CheckVersion(string VersionInfo)
@@ -143,26 +143,26 @@ static class Module1
 
         int result;
 
-        int int4 = Convert.ToInt32(vKomponenten[3]);
-        int int3 = Convert.ToInt32(vKomponenten[2]);
-        int int2 = Convert.ToInt32(vKomponenten[1]);
-        int int1 = Convert.ToInt32(vKomponenten[0]);
+        int revision = Convert.ToInt32(vKomponenten[3]);
+        int build = Convert.ToInt32(vKomponenten[2]);
+        int minor = Convert.ToInt32(vKomponenten[1]);
+        int major = Convert.ToInt32(vKomponenten[0]);
 
-        if (int1 >= 8)
+        if (major >= 8)
         {
             result = -1;
         }
-        else if (int2 >= 4)
+        else if (minor >= 4)
         {
             result = -2;
         }
-        else if (int3 >= 16384)
+        else if (build >= 16384)
         {
             result = -3;
         }
         else
         {
-            result = int4 >= 8192 ? -4 : 0;
+            result = revision >= 8192 ? -4 : 0;
         }
         return result;
     }
@@ -181,19 +181,19 @@ static class Module1
             }
         }
 
-        object myObject = regKey.GetValue("InstallLocation");
+        object value = regKey.GetValue("InstallLocation");
         regKey.Close();
-        if (myObject == null)
+        if (value == null)
         {
             return "";
         }
 
-        string uninstString = myObject.ToString();
-        if (uninstString.Length == 0)
+        string location = value.ToString();
+        if (location.Length == 0)
         {
             return "";
         }
-        return uninstString;
+        return location;
     }
 
     internal static string GetDisplayVersion(string AppID)
@@ -210,27 +210,27 @@ static class Module1
             }
         }
 
-        object myObject = regKey.GetValue("DisplayVersion");
+        object value = regKey.GetValue("DisplayVersion");
         regKey.Close();
-        if (myObject == null)
+        if (value == null)
         {
             return "";
         }
 
-        string uninstString = myObject.ToString();
-        if (uninstString.Length == 0)
+        string version = value.ToString();
+        if (version.Length == 0)
         {
             return "";
         }
-        return uninstString;
+        return version;
     }
 
     internal static bool IsProcessRunning(string AppName)
     {
-        Process[] Pros = Process.GetProcesses();
-        for (int num = 0; num < Pros.Length; num++)
+        Process[] processes = Process.GetProcesses();
+        for (int i = 0; i < processes.Length; i++)
         {
-            if (Pros[num].ProcessName.StartsWith(AppName))
+            if (processes[i].ProcessName.StartsWith(AppName))
             {
                 return true;
             }
@@ -296,14 +296,14 @@ static class Module1
                     int exitCode = process.ExitCode;
                     if (exitCode > 0)
                     {
-                        int[] array = new int[4];
-                        UnpackVersion(exitCode, ref array[0], ref array[1], ref array[2], ref array[3]);
-                        string str = string.Join(".", array);
+                        int[] parts = new int[4];
+                        UnpackVersion(exitCode, ref parts[0], ref parts[1], ref parts[2], ref parts[3]);
+                        string version = string.Join(".", parts);
                         if (notifyIcon1 != null)
                         {
                             notifyIcon1.Visible = true;
                             notifyIcon1.Text = "Online Updater for Online Updater";
-                            notifyIcon1.ShowBalloonTip(20000, "New update available!", "\nClick to install:\nOnline Updater v" + str, ToolTipIcon.Info);
+                            notifyIcon1.ShowBalloonTip(20000, "New update available!", "\nClick to install:\nOnline Updater v" + version, ToolTipIcon.Info);
                         }
                     }
                     else if (exitCode == 0)
@@ -342,34 +342,34 @@ static class Module1
         string[] vKomponenten = Version1.Split('.');
         string[] vKomponenten2 = Version2.Split('.');
 
-        int int1 = Convert.ToInt32(vKomponenten[0]).CompareTo(Convert.ToInt32(vKomponenten2[0]));
-        int int2 = Convert.ToInt32(vKomponenten[1]).CompareTo(Convert.ToInt32(vKomponenten2[1]));
-        int int3 = Convert.ToInt32(vKomponenten[2]).CompareTo(Convert.ToInt32(vKomponenten2[2]));
-        int int4 = Convert.ToInt32(vKomponenten[3]).CompareTo(Convert.ToInt32(vKomponenten2[3]));
+        int majorOrder = Convert.ToInt32(vKomponenten[0]).CompareTo(Convert.ToInt32(vKomponenten2[0]));
+        int minorOrder = Convert.ToInt32(vKomponenten[1]).CompareTo(Convert.ToInt32(vKomponenten2[1]));
+        int buildOrder = Convert.ToInt32(vKomponenten[2]).CompareTo(Convert.ToInt32(vKomponenten2[2]));
+        int revisionOrder = Convert.ToInt32(vKomponenten[3]).CompareTo(Convert.ToInt32(vKomponenten2[3]));
 
-        if (int1 > 0)
+        if (majorOrder > 0)
         {
             return 1;
         }
-        if (int1 == 0)
+        if (majorOrder == 0)
         {
-            if (int2 > 0)
+            if (minorOrder > 0)
             {
                 return 1;
             }
-            if (int2 == 0)
+            if (minorOrder == 0)
             {
-                if (int3 > 0)
+                if (buildOrder > 0)
                 {
                     return 1;
                 }
-                if (int3 == 0)
+                if (buildOrder == 0)
                 {
-                    if (int4 > 0)
+                    if (revisionOrder > 0)
                     {
                         return 1;
                     }
-                    if (int4 == 0)
+                    if (revisionOrder == 0)
                     {
                         return 0;
                     }

@@ -19,50 +19,50 @@ namespace TeklaIO {
 
         // Loads TeklaIO<version>.dll beside the program for a version as GetChoosenVersion gives it ("2018i", "211").
         internal static int LoadVersionLibrary(string version) {
-            pz = LoadLibrary(Application.StartupPath + "\\TeklaIO" + version + ".dll");
-            pt = (pz != IntPtr.Zero) ? 1 : 0;
-            return pt;
+            libraryHandle = LoadLibrary(Application.StartupPath + "\\TeklaIO" + version + ".dll");
+            libraryStatus = (libraryHandle != IntPtr.Zero) ? 1 : 0;
+            return libraryStatus;
         }
 
         internal static int GetLibraryStatus() {
-            return pt;
+            return libraryStatus;
         }
 
         internal static void UnloadLibrary() {
-            if (pz != IntPtr.Zero) {
-                FreeLibrary(pz);
-                pz = IntPtr.Zero;
-                pt = 0;
+            if (libraryHandle != IntPtr.Zero) {
+                FreeLibrary(libraryHandle);
+                libraryHandle = IntPtr.Zero;
+                libraryStatus = 0;
                 pw = IntPtr.Zero;
                 pv = IntPtr.Zero;
                 pu = IntPtr.Zero;
             }
         }
 
-        internal static int PackVersion(int int1, int int2, int int3, int int4) {
-            return ((int1 << 2 | int2) << 14 | int3) << 13 | int4;
+        internal static int PackVersion(int major, int minor, int build, int revision) {
+            return ((major << 2 | minor) << 14 | build) << 13 | revision;
         }
 
-        internal static void UnpackVersion(int res, ref int int1, ref int int2, ref int int3, ref int int4) {
-            int1 = res >> 29;
-            res = res & 536870911;
-            int2 = res >> 27;
-            res = res & 134217727;
-            int3 = res >> 13;
-            int4 = res & 8191;
+        internal static void UnpackVersion(int packed, ref int major, ref int minor, ref int build, ref int revision) {
+            major = packed >> 29;
+            packed = packed & 536870911;
+            minor = packed >> 27;
+            packed = packed & 134217727;
+            build = packed >> 13;
+            revision = packed & 8191;
         }
 
-        internal static int ValidateVersion(int int1, int int2, int int3, int int4) {
-            if (int1 >= 8) {
+        internal static int ValidateVersion(int major, int minor, int build, int revision) {
+            if (major >= 8) {
                 return -1;
             }
-            if (int2 >= 4) {
+            if (minor >= 4) {
                 return -2;
             }
-            if (int3 >= 16384) {
+            if (build >= 16384) {
                 return -3;
             }
-            if (int4 < 8192) {
+            if (revision < 8192) {
                 return 0;
             }
             return -4;
