@@ -47,7 +47,7 @@ namespace TeklaIO
         private System.ComponentModel.Container components = null;
 		
 		/// <summary>
-		/// If InitializeComponent or the field setup throws, the flag stays false and the partly
+		/// If InitializeComponent or the field setup throws, initialized stays false and the partly
 		/// built form is disposed before the exception leaves the constructor.
 		/// </summary>
 		public SettingsDialog()
@@ -55,17 +55,17 @@ namespace TeklaIO
 			//
 			// Required for Windows Form Designer support
 			//
-            bool flag = false;
+            bool initialized = false;
             try
             {
                 this.InitializeComponent();
                 this.settings = null;
                 this.SearchedForInstalledVersions = false;
-                flag = true;
+                initialized = true;
             }
             finally
             {
-                if (!flag)
+                if (!initialized)
                 {
                     base.Dispose(true);
                 }
@@ -692,53 +692,42 @@ namespace TeklaIO
 		}
 		
 		private void SearchRegistry_Enable(string RegLocation) {
-            Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(RegLocation);
-            if (registryKey != null)
+            Microsoft.Win32.RegistryKey versionsKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(RegLocation);
+            if (versionsKey != null)
             {
-                string[] subKeyNames = registryKey.GetSubKeyNames();
-                int num = 0;
-                if (0 < subKeyNames.Length)
+                foreach (string version in versionsKey.GetSubKeyNames())
                 {
-                    while (true)
+                    Microsoft.Win32.RegistryKey setupKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(RegLocation + "\\" + version + "\\setup");
+                    if (setupKey != null)
                     {
-                        string text = subKeyNames[num];
-                        Microsoft.Win32.RegistryKey registryKey2 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(RegLocation + "\\" + text + "\\setup");
-                        if (registryKey2 != null)
+                        object appDir = setupKey.GetValue("AppDir");
+                        if (appDir != null)
                         {
-                            object appDir = registryKey2.GetValue("AppDir");
-                            if (appDir != null)
+                            string appDirPath = appDir.ToString();
+                            if (appDirPath.Length > 0)
                             {
-                                string text2 = appDir.ToString();
-                                if (text2.Length > 0)
+                                // A version is enabled only when both the application
+                                // executable under AppDir and a matching TeklaIO<version>.dll
+                                // beside this program exist; the DLL name keeps the "i", e.g.
+                                // TeklaIO2018i.dll.
+                                if (System.IO.File.Exists(appDirPath + "\\" + version + "\\nt\\bin\\TeklaStructures.exe") && System.IO.File.Exists(Application.StartupPath + "\\TeklaIO" + version.Replace(".", "") + ".dll"))
                                 {
-                                    // A version is enabled only when both the application
-                                    // executable under AppDir and a matching TeklaIO<version>.dll
-                                    // beside this program exist; the DLL name keeps the "i", e.g.
-                                    // TeklaIO2018i.dll.
-                                    if (System.IO.File.Exists(text2 + "\\" + text + "\\nt\\bin\\TeklaStructures.exe") && System.IO.File.Exists(Application.StartupPath + "\\TeklaIO" + text.Replace(".", "") + ".dll"))
+                                    // Registry subkey names are mapped to control names by
+                                    // dropping dots and turning "i" into "1", e.g. "21.1"
+                                    // becomes rb_TeklaIO211 and "2018i" becomes
+                                    // rb_TeklaIO20181.
+                                    Control[] foundControls = base.Controls.Find("rb_TeklaIO" + version.Replace(".", "").Replace("i", "1"), true);
+                                    if (foundControls != null && foundControls.Length > 0)
                                     {
-                                        // Registry subkey names are mapped to control names by
-                                        // dropping dots and turning "i" into "1", e.g. "21.1"
-                                        // becomes rb_TeklaIO211 and "2018i" becomes
-                                        // rb_TeklaIO20181.
-                                        Control[] foundControls = base.Controls.Find("rb_TeklaIO" + text.Replace(".", "").Replace("i", "1"), true);
-                                        if (foundControls != null && foundControls.Length > 0)
-                                        {
-                                            foundControls[0].Enabled = true;
-                                        }
+                                        foundControls[0].Enabled = true;
                                     }
                                 }
                             }
-                            registryKey2.Close();
                         }
-                        num++;
-                        if (num >= subKeyNames.Length)
-                        {
-                            break;
-                        }
+                        setupKey.Close();
                     }
                 }
-                registryKey.Close();
+                versionsKey.Close();
                 // Set only when the root key could be opened, so a missing key lets a later call
                 // search again.
                 this.SearchedForInstalledVersions = true;
